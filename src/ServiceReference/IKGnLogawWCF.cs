@@ -27,11 +27,8 @@ namespace KGnLogawBD.ServiceReference {
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_DataRequest(string ProviderName, object[] Data);
         
-        /// <summary>
-        /// There is no known-type declaration here, so a result returned as object[] inside object
-        /// would not deserialize.
-        /// </summary>
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKGnLogawWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKGnLogawWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKGnLogawWCF/AS_GetParams", ReplyAction="http://kactus/IKGnLogawWCF/AS_GetParamsResponse")]
