@@ -168,6 +168,7 @@ namespace KGnLogawBD.Tests
             Assert.Equal(0, lSQL.EjecutarSQL(new object[] { "SELECT 1" }, out lDataOut, out lError));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
                 Assert.Throws<COMException>(() => lGeneric.Generic(new object[0], out lDataOut)).Message);
+            lParams = new object[0];
             Assert.Throws<COMException>(() => lExecute.AS_Execute("", "SELECT 1", ref lParams, ref lOwner));
         }
 
