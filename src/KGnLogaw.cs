@@ -42,16 +42,16 @@ namespace KGnLogawBD
 
         /// <summary>
         /// Rebuilds the channel from the last endpoint values, then logs in again, because the
-        /// contract requires a session and a new channel starts without one. A result of 1 is
-        /// treated as a failed login and raised to the caller with the server's error text. If
-        /// called before any ProgramLogin, g_data_in is null and the cast inside ProgramLogin
-        /// throws.
+        /// contract requires a session and a new channel starts without one. A result of 1, or a
+        /// transport failure (result 0 with the output 0), is treated as a failed login and raised
+        /// to the caller with the error text. If called before any ProgramLogin, g_data_in is null
+        /// and the cast inside ProgramLogin throws.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
 
@@ -59,11 +59,15 @@ namespace KGnLogawBD
         string g_valueB;
 
         /// <summary>
-        /// Saves both values so InicializaServer can recreate the same channel later. Replacing com
-        /// does not close the previous channel.
+        /// Saves both values so InicializaServer can recreate the same channel later. The previous
+        /// channel is aborted, as it may be broken, so that its connection is released.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            if (com != null)
+            {
+                ((ICommunicationObject)com).Abort();
+            }
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<LE.IKGnLogawWCF>(valueA, valueB).Channel;
