@@ -49,18 +49,19 @@ namespace KGnLogawBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Host, g_Port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
 
-        string g_valueA;
-        string g_valueB;
+        string g_Host;
+        string g_Port;
 
         /// <summary>
-        /// Saves both values so InicializaServer can recreate the same channel later. The previous
-        /// channel is aborted, as it may be broken, so that its connection is released.
+        /// Saves the host (valueA) and the port (valueB) so InicializaServer can recreate the same
+        /// channel later. The previous channel is aborted, as it may be broken, so that its
+        /// connection is released.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -68,8 +69,8 @@ namespace KGnLogawBD
             {
                 ((ICommunicationObject)com).Abort();
             }
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Host = valueA;
+            g_Port = valueB;
             com = new ServiceWrapper<LE.IKGnLogawWCF>(valueA, valueB).Channel;
         }
 
