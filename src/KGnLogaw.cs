@@ -127,13 +127,11 @@ namespace KGnLogawBD
                 CommandText = "";
             }
 
-            if(Params is DBNull == true)
+            if(Params is DBNull)
             {
                 Params = "";
             }
-            // The DBNull test is always true at this point, because DBNull was already replaced
-            // above.
-            object[] lArrPar =((Params is object[]) && (Params is DBNull == false)) ? (object[])Params : new object[] { Params };
+            object[] lArrPar = (Params is object[]) ? (object[])Params : new object[] { Params };
             try
             {
                 object lConjDatos = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lArrPar, ref OwnerData);
@@ -146,7 +144,7 @@ namespace KGnLogawBD
             }
             catch (CommunicationException e)
             {                
-                // The retry reuses lArrP as already changed by the failed call, if that call had
+                // The retry reuses lArrPar as already changed by the failed call, if that call had
                 // assigned it.
                 InicializaServer();                
                 object lConjDatos = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lArrPar, ref OwnerData);
@@ -384,8 +382,7 @@ namespace KGnLogawBD
         {
             try
             {
-                // The cast is redundant because the contract already returns DateTime.
-                return (System.DateTime)com.BuscarFechaServidor();
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -461,8 +458,7 @@ namespace KGnLogawBD
             try
             {
                 object[] lArrP = (object[])pDataIN;
-                int result = com.GenerarRMT(lArrP);
-                return result;
+                return com.GenerarRMT(lArrP);
             }
             catch (FaultException e)
             {
